@@ -801,14 +801,14 @@ public class MenuUIManager : MonoBehaviour
 
     public void ClickGameModeLeftArrowButton()
     {
-        // The left arrow wraps from the first mode to Custom, and the right arrow wraps from Max
-        // back to Original. Together they treat Custom as the last real mode before Max.
+        // The left arrow wraps from the first mode to Tag, and the right arrow wraps from Last
+        // back to FFA. Together they treat Tag as the last real mode before Last.
         int currentModeInteger = (int)(GameManager.instance.currentGameMode);
         currentModeInteger--;
 
         if (currentModeInteger < 0)
         {
-            currentModeInteger = (int)GameManager.GameMode.Custom;
+            currentModeInteger = (int)GameManager.GameMode.Tag;
         }
 
         GameManager.instance.currentGameMode = (GameManager.GameMode)currentModeInteger;
@@ -820,9 +820,9 @@ public class MenuUIManager : MonoBehaviour
         int currentModeInteger = (int)(GameManager.instance.currentGameMode);
         currentModeInteger++;
 
-        if (currentModeInteger >= (int)GameManager.GameMode.Max)
+        if (currentModeInteger >= (int)GameManager.GameMode.Last)
         {
-            currentModeInteger = (int)GameManager.GameMode.Original;
+            currentModeInteger = (int)GameManager.GameMode.FFA;
         }
 
         GameManager.instance.currentGameMode = (GameManager.GameMode)currentModeInteger;

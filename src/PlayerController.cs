@@ -910,6 +910,9 @@ public class PlayerController : MonoBehaviour
                 slowMoveTimer = 3.5f;
             }
         }
+
+        if (collider.gameObject.CompareTag("Portal") && !inPortal)
+            StartCoroutine(EnterPortal());
     }
 
     /// <summary>

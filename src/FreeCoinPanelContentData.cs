@@ -1,0 +1,6 @@
+/// <summary>
+/// One page of the free coin panel.
+/// </summary>
+public class FreeCoinPanelContentData {
+  public FreeCoinItem[] freeCoinItem;
+}

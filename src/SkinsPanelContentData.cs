@@ -1,0 +1,6 @@
+/// <summary>
+/// One page of the skins panel.
+/// </summary>
+public class SkinsPanelContentData {
+  public ItemInShop[] skinItems;
+}

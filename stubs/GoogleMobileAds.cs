@@ -1,0 +1,85 @@
+// Stand-in for the Google Mobile Ads (AdMob) Unity plugin: plain, no network; a requested ad is loaded at once.
+using System;
+
+namespace GoogleMobileAds.Api
+{
+    public static class MobileAds
+    {
+        public static void Initialize(string appId)
+        {
+        }
+    }
+
+    public class AdRequest
+    {
+        public class Builder
+        {
+            public AdRequest Build()
+            {
+                return new AdRequest();
+            }
+        }
+    }
+
+    public class Reward : EventArgs
+    {
+        public string Type { get; set; }
+        public double Amount { get; set; }
+    }
+
+    public class InterstitialAd
+    {
+        private bool loaded;
+
+        public InterstitialAd(string adUnitId)
+        {
+        }
+
+        public void LoadAd(AdRequest request)
+        {
+            loaded = true;
+        }
+
+        public bool IsLoaded()
+        {
+            return loaded;
+        }
+
+        public void Show()
+        {
+            Console.WriteLine("ad: interstitial shown");
+            loaded = false;
+        }
+
+        public void Destroy()
+        {
+            loaded = false;
+        }
+    }
+
+    public class RewardBasedVideoAd
+    {
+        private bool loaded;
+
+        public static RewardBasedVideoAd Instance { get; } = new RewardBasedVideoAd();
+
+        public event EventHandler<Reward> OnAdRewarded;
+
+        public void LoadAd(AdRequest request, string adUnitId)
+        {
+            loaded = true;
+        }
+
+        public bool IsLoaded()
+        {
+            return loaded;
+        }
+
+        public void Show()
+        {
+            Console.WriteLine("ad: rewarded video played");
+            loaded = false;
+            OnAdRewarded?.Invoke(this, new Reward { Type = "coins", Amount = 1 });
+        }
+    }
+}

@@ -61,7 +61,13 @@ namespace GoogleMobileAds.Api
     {
         private bool loaded;
 
-        public static RewardBasedVideoAd Instance { get; } = new RewardBasedVideoAd();
+        public static RewardBasedVideoAd Instance { get; private set; } = new RewardBasedVideoAd();
+
+        // A new scene load starts with a fresh service, without the old scene's handlers.
+        public static void Reset()
+        {
+            Instance = new RewardBasedVideoAd();
+        }
 
         public event EventHandler<Reward> OnAdRewarded;
 

@@ -463,7 +463,8 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                // Like Unity, a failing message is logged and the frame goes on.
+                Console.Error.WriteLine($"exception in {mb.GetType().Name}.{method}: {e.InnerException}");
             }
         }
 

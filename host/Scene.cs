@@ -65,7 +65,7 @@ public static class Scene
         game.youtubeURL = "https://social.example/youtube/arena";
         game.eatingTolerance = 0.8f;
 
-        GameObject cameraObject = Child(root.transform, "Main Camera");
+        GameObject cameraObject = Child(root.transform, "Camera");
         cameraObject.transform.position = new Vector3(0f, 0f, -10f);
         game.mainCamera = cameraObject.AddComponent<Camera>();
         game.mainCamera.orthographicSize = 37f;

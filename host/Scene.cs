@@ -280,6 +280,8 @@ public static class Scene
         Fill(item, item.transform, "skinImage", "playerBodyImage", "fontText", "coinText", "numberText", "lockImage", "colorPreview",
                 "buyButton", "customBuyButton", "backgroundButton", "colorPanel");
         item.backgroundButton.image.color = new Color(1f, 1f, 1f, 0.3f);
+        item.customBuyButton.gameObject.SetActive(false);
+        item.colorPanel.SetActive(false);
         Wire(item.buyButton, () => item.ClickBuyButton(0));
         Wire(item.backgroundButton, item.ClickItemButton);
         Wire(Button(item.colorPanel.transform, "colorLeftButton"), () => item.ClickColorArrow(-1));

@@ -195,58 +195,42 @@ public class AiController : MonoBehaviour
 
         if (currentState == attackState)
         {
-            if (!checkAttackBoostTimer)
-            {
-                checkAttackBoostTimer = true;
-                attackBoostTimer = delay;
-            }
-            else if (attackBoostTimer > 0)
-            {
-                attackBoostTimer -= Time.deltaTime;
-            }
-            else
-            {
-                checkAttackBoostTimer = false;
+            if (TimerRunsOut(ref checkAttackBoostTimer, ref attackBoostTimer, delay))
                 playerController.Boost();
-            }
         }
         else if (currentState == avoidingState)
         {
-            if (!checkAvoidBoostTimer)
-            {
-                checkAvoidBoostTimer = true;
-                avoidBoostTimer = delay;
-            }
-            else if (avoidBoostTimer > 0)
-            {
-                avoidBoostTimer -= Time.deltaTime;
-            }
-            else
-            {
-                checkAvoidBoostTimer = false;
+            if (TimerRunsOut(ref checkAvoidBoostTimer, ref avoidBoostTimer, delay))
                 playerController.Boost();
-            }
 
             if (playerController.currentCharacterType == PlayerController.CharacterType.Circle &&
-                followGO.GetComponent<PlayerController>().currentCharacterType == PlayerController.CharacterType.Ghost)
+                followGO.GetComponent<PlayerController>().currentCharacterType == PlayerController.CharacterType.Ghost &&
+                TimerRunsOut(ref checkAvoidBombTimer, ref avoidBombTimer, delay) && playerController.bombCount > 0)
             {
-                if (!checkAvoidBombTimer)
-                {
-                    checkAvoidBombTimer = true;
-                    avoidBombTimer = delay;
-                }
-                else if (avoidBombTimer > 0)
-                {
-                    avoidBombTimer -= Time.deltaTime;
-                }
-                else
-                {
-                    checkAvoidBombTimer = false;
-                    if (playerController.bombCount > 0)
-                        playerController.ThrowBomb();
-                }
+                playerController.ThrowBomb();
             }
         }
+    }
+
+    //we arm a timer once, count it down and tell when it runs out
+    private bool TimerRunsOut(ref bool check, ref float timer, float delay)
+    {
+        if (!check)
+        {
+            check = true;
+            timer = delay;
+        }
+        else if (timer > 0)
+        {
+            timer -= Time.deltaTime;
+        }
+        else
+        {
+            check = false;
+            return true;
+        }
+
+        return false;
     }
 
     //we patrol towards the arena centre to get out of a corner

@@ -23,8 +23,6 @@ namespace GoogleMobileAds.Api
 
     public class Reward : EventArgs
     {
-        public string Type { get; set; }
-        public double Amount { get; set; }
     }
 
     public class InterstitialAd
@@ -85,7 +83,7 @@ namespace GoogleMobileAds.Api
         {
             Console.WriteLine("ad: rewarded video played");
             loaded = false;
-            OnAdRewarded?.Invoke(this, new Reward { Type = "coins", Amount = 1 });
+            OnAdRewarded?.Invoke(this, new Reward());
         }
     }
 }

@@ -48,8 +48,6 @@ namespace UnityEngine
         public override bool Equals(object other) => ReferenceEquals(this, other);
         public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
 
-        public static T Instantiate<T>(T original) where T : Object => Cloner.Clone(original, null, null, Quaternion.identity);
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
                 Cloner.Clone(original, parent, position, rotation);
 
@@ -348,8 +346,6 @@ namespace UnityEngine
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         private static float fixedTime;
         private static int frame;
-
-        public static int frameCount => frame;
 
         /// <summary>
         /// Drops every object, behaviour, coroutine and invoke, and restarts the clock.

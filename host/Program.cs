@@ -103,12 +103,13 @@ public static class Program
         return text;
     }
 
-    /// <summary>
-    /// Prints an active object and its active children: texts, a button's state, an input's text,
-    /// and the position of world objects.
-    /// </summary>
     static bool OnCanvas(Transform t) => t != null && (t.GetComponent<MenuUIManager>() != null || t.GetComponent<InGameUIManager>() != null || OnCanvas(t.parent));
 
+    /// <summary>
+    /// Prints an active object and its active children: texts, a button's state, an input's text,
+    /// sprites and colours other than white, a label's text and font, the camera's size, and the
+    /// position and scale of world objects.
+    /// </summary>
     static void Show(GameObject go, string indent, bool world)
     {
         string info = go.name;
@@ -121,8 +122,20 @@ public static class Program
         Button button = go.GetComponent<Button>();
         if (button != null)
             info += button.interactable ? " (button)" : " (button, off)";
+        Image image = go.GetComponent<Image>();
+        if (image != null)
+            info += Looks(image.sprite, image.color);
+        SpriteRenderer renderer = go.GetComponent<SpriteRenderer>();
+        if (renderer != null)
+            info += Looks(renderer.sprite, renderer.color);
+        TextMesh label = go.GetComponent<TextMesh>();
+        if (label != null)
+            info += $" \"{label.text}\" font {label.font?.name}";
+        Camera camera = go.GetComponent<Camera>();
+        if (camera != null)
+            info += " size " + camera.orthographicSize;
         if (world)
-            info += " at " + (Vector2)go.transform.position;
+            info += " at " + (Vector2)go.transform.position + " scale " + (Vector2)go.transform.localScale;
         PlayerController player = go.GetComponent<PlayerController>();
         if (player != null)
             info += $" mass {player.currentMass} {player.currentCharacterType}";
@@ -134,4 +147,6 @@ public static class Program
                 Show(child, indent + "  ", world);
         }
     }
+
+    static string Looks(Sprite sprite, Color color) => (sprite != null ? " sprite " + sprite.name : "") + (color != Color.white ? " " + color : "");
 }

@@ -40,7 +40,6 @@ public static class Scene
         Set(game, "joinSameServerMaxCount", 3);
         game.bombsParent = Child(root.transform, "Bombs").transform;
         game.playerLayerMask = 1 << PlayerLayer;
-        game.currentGameMode = GameManager.GameMode.FFA;
         // Tag mode hands out playerCount / tagModeColorCount places per colour, so the count is a
         // multiple of four.
         game.playerCount = 12;
@@ -111,7 +110,6 @@ public static class Scene
         GameObject player = Child(prefabs, "Player");
         player.tag = "Player";
         player.layer = PlayerLayer;
-        player.transform.localScale = new Vector3(3f, 3f, 1f);
         Rigidbody2D rb = player.AddComponent<Rigidbody2D>();
         rb.drag = 2f;
         PlayerController pc = player.AddComponent<PlayerController>();
@@ -119,8 +117,10 @@ public static class Scene
         GameObject character = Child(player.transform, "Character");
         character.layer = PlayerLayer;
         pc.characterTransform = character.transform;
-        pc.playerBodyRenderer = character.AddComponent<SpriteRenderer>();
-        pc.playerBodyAnimator = character.AddComponent<Animator>();
+        // The body has its own object: CheckPlayerSize scales Character, PortalAnimation the body.
+        GameObject body = Child(character.transform, "Body");
+        pc.playerBodyRenderer = body.AddComponent<SpriteRenderer>();
+        pc.playerBodyAnimator = body.AddComponent<Animator>();
         pc.eyeRenderer = Child(character.transform, "Eye").AddComponent<SpriteRenderer>();
         pc.crownRenderer = Child(character.transform, "Crown").AddComponent<SpriteRenderer>();
         pc.crownRenderer.gameObject.SetActive(false);
@@ -155,6 +155,8 @@ public static class Scene
         pc.minMovementSpeed = 10f;
         pc.minGhostTime = 3f;
         pc.defaultPlayerSize = new Vector2(0.6f, 0.6f);
+        // Scaled once its children are in, so they keep local scale 1.
+        player.transform.localScale = new Vector3(3f, 3f, 1f);
         return pc;
     }
 
@@ -173,7 +175,6 @@ public static class Scene
     {
         MenuUIManager menu = Add<MenuUIManager>(root, "MenuUIManager");
         Transform canvas = menu.transform;
-        Set(menu, "dailyBonusDayTextFormat", "Day {0}");
         Set(menu, "skinsPanelItemCountOnView", 6);
         Set(menu, "fontsPanelItemCountOnView", 6);
         Set(menu, "dailyBonusPrices", new[] { 50, 100, 150, 200, 300, 400, 500 });
@@ -212,21 +213,8 @@ public static class Scene
         Button freeCoinButton = Button(center.transform, "freeCoinButton");
         Wire(freeCoinButton, menu.ClickFreeCoinPanel);
 
-        GameObject skins = Panel(menu, "skinsPanel", MenuUIManager.ExitType.SkinsPanel);
-        Set(menu, "skinsPanelContent", Child(skins.transform, "skinsPanelContent").transform);
-        menu.skinsPanelExitButton = skins.transform.GetChild(0).GetComponent<Button>();
-        Wire(Button(skins.transform, "skinsLeftButton"), () => menu.ClickSkinsPanelArrow(-1));
-        Wire(Button(skins.transform, "skinsRightButton"), () => menu.ClickSkinsPanelArrow(1));
-        Button skinsFreeCoinButton = Button(skins.transform, "skinsFreeCoinButton");
-        Wire(skinsFreeCoinButton, menu.ClickFreeCoinPanel);
-
-        GameObject fonts = Panel(menu, "fontsPanel", MenuUIManager.ExitType.FontsPanel);
-        Set(menu, "fontsPanelContent", Child(fonts.transform, "fontsPanelContent").transform);
-        menu.fontPanelExitButton = fonts.transform.GetChild(0).GetComponent<Button>();
-        Wire(Button(fonts.transform, "fontsLeftButton"), () => menu.ClickFontsPanelArrow(-1));
-        Wire(Button(fonts.transform, "fontsRightButton"), () => menu.ClickFontsPanelArrow(1));
-        Button fontsFreeCoinButton = Button(fonts.transform, "fontsFreeCoinButton");
-        Wire(fontsFreeCoinButton, menu.ClickFreeCoinPanel);
+        Button skinsFreeCoinButton = ShopPanel(menu, "skins", MenuUIManager.ExitType.SkinsPanel, menu.ClickSkinsPanelArrow, out menu.skinsPanelExitButton);
+        Button fontsFreeCoinButton = ShopPanel(menu, "fonts", MenuUIManager.ExitType.FontsPanel, menu.ClickFontsPanelArrow, out menu.fontPanelExitButton);
         menu.freeCoinButtons = new[] { freeCoinButton, skinsFreeCoinButton, fontsFreeCoinButton };
 
         GameObject settings = Panel(menu, "settingsPanel", MenuUIManager.ExitType.SettingsPanel);
@@ -263,7 +251,8 @@ public static class Scene
         Set(menu, "dailyBonusItemTemplate", day);
 
         FreeCoinItem coinItem = Add<FreeCoinItem>(prefabs, "FreeCoinItem");
-        Fill(coinItem, coinItem.transform, "itemImage", "coinText", "itemNameText", "priceButton", "backgroundButton");
+        Fill(coinItem, coinItem.transform, "itemImage", "itemNameText", "priceButton", "backgroundButton");
+        Fill(coinItem, coinItem.priceButton.transform, "coinText");
         Wire(coinItem.priceButton, coinItem.ClickPriceButton);
         Wire(coinItem.backgroundButton, coinItem.ClickBackgroundButton);
         menu.freeCoinItemTemplate = coinItem;
@@ -277,8 +266,9 @@ public static class Scene
         item.fontItemData = new FontItemData();
         item.buyDefaultColor = Color.white;
         item.buyErrorColor = new Color(0.9f, 0.2f, 0.2f);
-        Fill(item, item.transform, "skinImage", "playerBodyImage", "fontText", "coinText", "numberText", "lockImage", "colorPreview",
+        Fill(item, item.transform, "skinImage", "playerBodyImage", "fontText", "numberText", "lockImage", "colorPreview",
                 "buyButton", "customBuyButton", "backgroundButton", "colorPanel");
+        Fill(item, item.buyButton.transform, "coinText");
         item.backgroundButton.image.color = new Color(1f, 1f, 1f, 0.3f);
         item.customBuyButton.gameObject.SetActive(false);
         item.colorPanel.SetActive(false);
@@ -326,10 +316,22 @@ public static class Scene
         GameObject panel = Child(menu.transform, name);
         panel.SetActive(false);
         panel.transform.localPosition = new Vector3(0f, -1080f);
-        if (menu.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance) != null)
-            Set(menu, name, panel);
+        Set(menu, name, panel);
         Wire(Button(panel.transform, name.Replace("Panel", "") + "PanelExit"), () => menu.ClickExitButton((int)exit));
         return panel;
+    }
+
+    // A shop panel (skins or fonts): its content, arrows and free-coin button, which it returns.
+    static Button ShopPanel(MenuUIManager menu, string shop, MenuUIManager.ExitType exit, Action<int> clickArrow, out Button exitButton)
+    {
+        GameObject panel = Panel(menu, shop + "Panel", exit);
+        Set(menu, shop + "PanelContent", Child(panel.transform, shop + "PanelContent").transform);
+        exitButton = panel.transform.GetChild(0).GetComponent<Button>();
+        Wire(Button(panel.transform, shop + "LeftButton"), () => clickArrow(-1));
+        Wire(Button(panel.transform, shop + "RightButton"), () => clickArrow(1));
+        Button freeCoinButton = Button(panel.transform, shop + "FreeCoinButton");
+        Wire(freeCoinButton, menu.ClickFreeCoinPanel);
+        return freeCoinButton;
     }
 
     static GameObject Child(Transform parent, string name)

@@ -110,7 +110,7 @@ public class AiController : MonoBehaviour
             // Colliders sit on the Character child, the PlayerController on the rigidbody's root.
             PlayerController other = colliders[i].attachedRigidbody.gameObject.GetComponent<PlayerController>();
 
-            if (other == playerController || !other.gameObject.activeInHierarchy || !IsEnemy(other))
+            if (other == playerController || !IsEnemy(other))
                 continue;
 
             float distance = Vector2.Distance(transform.position, other.transform.position);
@@ -165,7 +165,7 @@ public class AiController : MonoBehaviour
         return true;
     }
 
-    //same rule as GameManager's CollisionBetweenPlayers
+    //a ghost never fears anyone; a circle fears any ghost and anyone heavy enough to eat it
     private bool IsThreat(PlayerController other)
     {
         if (playerController.currentCharacterType == PlayerController.CharacterType.Ghost)

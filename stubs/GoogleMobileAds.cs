@@ -1,5 +1,7 @@
-// Stand-in for the Google Mobile Ads (AdMob) Unity plugin: plain, no network; a requested ad is loaded at once.
+// Stand-in for the Google Mobile Ads (AdMob) Unity plugin: plain; a requested ad loads at once while the
+// game sees a connection, and an ad loaded before stays loaded.
 using System;
+using UnityEngine;
 
 namespace GoogleMobileAds.Api
 {
@@ -35,7 +37,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            loaded = true;
+            loaded |= Application.internetReachability != NetworkReachability.NotReachable;
         }
 
         public bool IsLoaded()
@@ -71,7 +73,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
-            loaded = true;
+            loaded |= Application.internetReachability != NetworkReachability.NotReachable;
         }
 
         public bool IsLoaded()

@@ -46,7 +46,7 @@ public class AiTests
     }
 
     [Fact]
-    public void ChasingAndFleeingAisBoostAndOneFleeingAGhostThrowsItsBomb()
+    public void ChasingAndFleeingAisBoostAndOneFleeingAGhostThrowsItsBombIfItHasOne()
     {
         // The partner, Easy, boosts only 2 s into the chase, so it neither escapes nor is caught first.
         for (int i = 0; i < 2; i++)
@@ -63,6 +63,12 @@ public class AiTests
         Harness.Run("wait 0.8");
         Assert.Equal(bombs - 1, ghostPair[0].bombCount);
         Assert.Contains(GameManager.instance.bombsParent.GetComponentsInChildren<Bomb>(), b => b.player == ghostPair[0]);
+
+        ghostPair = Pair(0, 600, 150);
+        ghostPair[0].bombCount = 0;
+        ghostPair[1].gameObject.SendMessage("ChangeCharacterType", PlayerController.CharacterType.Ghost);
+        Harness.Run("wait 0.8");
+        Assert.Equal(0, ghostPair[0].bombCount);
     }
 
     [Fact]

@@ -42,7 +42,7 @@ public class DailyBonusTests
         Assert.Equal(0, ZPlayerPrefs.GetInt("Coin"));
         Assert.Equal("Day1", ClaimableAfter(2, 3));
         Assert.Equal(1, PlayerPrefs.GetInt("CurrentDayValue"));
-        Assert.Equal("Day7", ClaimableAfter(1, 9));
+        Assert.Equal("Day7", ClaimableAfter(1, 7));
         Harness.Run("click Day7");
         Assert.Equal(500, ZPlayerPrefs.GetInt("Coin"));
         Assert.Equal("Day7", ClaimableAfter(1, PlayerPrefs.GetInt("CurrentDayValue")));

@@ -17,9 +17,24 @@ using Xunit;
 /// </summary>
 public static class Harness
 {
+    // One data folder for the run: emptied for each fresh start and removed when the run ends.
+    static readonly string tempPath = Path.Combine(Path.GetTempPath(), "arena-test-" + Environment.ProcessId);
+
+    static Harness()
+    {
+        AppDomain.CurrentDomain.ProcessExit += (sender, e) => Empty();
+    }
+
+    static string Empty()
+    {
+        if (Directory.Exists(tempPath))
+            Directory.Delete(tempPath, true);
+        return tempPath;
+    }
+
     public static string Start(string dataPath = null)
     {
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath ?? Path.Combine(Path.GetTempPath(), "arena-test-" + Guid.NewGuid().ToString("N")));
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath ?? Empty());
         Scene.Load();
         return Run("wait 1.5");
     }
@@ -41,6 +56,7 @@ public static class Harness
             Console.SetError(error);
         }
         Assert.DoesNotContain("exception", writer.ToString());
+        Assert.DoesNotContain("error:", writer.ToString());
         return writer.ToString();
     }
 

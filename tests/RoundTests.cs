@@ -30,7 +30,7 @@ public class RoundTests
         foreach (PlayerController ai in Game.playerList.Skip(1))
         {
             // Respawned as the game does, so that none is dead or a ghost.
-            ai.gameObject.SendMessage("AiSpawnAgain");
+            ai.gameObject.SendMessage("AiSpawnAgain", null);
             ai.CancelInvoke("AiSpawnAgain");
             ai.gameObject.SetActive(false);
         }
@@ -172,10 +172,13 @@ public class RoundTests
         float scale = p.characterTransform.localScale.x;
         Put(Farm.portals[0], p);
         Harness.Run("wait 0.15");
-        Assert.True(p.characterTransform.localScale.x < scale * 0.7f);
+        Assert.True(p.playerBodyRenderer.transform.localScale.x < 0.7f);
         // Twice boostSpeed 100, less the drag of up to three physics steps.
         Harness.Run("wait 0.1");
         Assert.InRange(p.GetComponent<Rigidbody2D>().velocity.magnitude, 175f, 201f);
+        Harness.Run("wait 1");
+        Assert.Equal(1f, p.playerBodyRenderer.transform.localScale.x, 0.01f);
+        Assert.Equal(scale, p.characterTransform.localScale.x, 0.01f);
     }
 
     [Fact]

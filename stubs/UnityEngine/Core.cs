@@ -6,7 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -30,36 +29,16 @@ namespace UnityEngine
 
     public class Object
     {
-        [NonSerialized] internal bool destroyed;
-
         public virtual string name { get; set; }
 
-        public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
-
-        public static bool operator ==(Object a, Object b)
-        {
-            bool aNull = a is null || a.destroyed;
-            bool bNull = b is null || b.destroyed;
-            return aNull || bNull ? aNull && bNull : ReferenceEquals(a, b);
-        }
-
-        public static bool operator !=(Object a, Object b) => !(a == b);
-
-        public override bool Equals(object other) => ReferenceEquals(this, other);
-        public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
+        public static implicit operator bool(Object o) => !(o is null);
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
                 Cloner.Clone(original, parent, position, rotation);
 
+        // The game only ever hands it Transforms, which the engine does not destroy.
         public static void Destroy(Object obj)
         {
-            if (obj is GameObject go)
-                go.DestroyTree();
-            else if (obj is Component c && !(c is Transform))
-            {
-                c.destroyed = true;
-                c.gameObject.components.Remove(c);
-            }
         }
     }
 
@@ -73,7 +52,7 @@ namespace UnityEngine
         public int layer;
 
         // Every transform is a RectTransform here; world objects just leave its extra members alone.
-        public GameObject(string name = "GameObject")
+        public GameObject(string name)
         {
             objectName = name;
             RectTransform t = new RectTransform();
@@ -85,7 +64,7 @@ namespace UnityEngine
         public override string name { get => objectName; set => objectName = value; }
         public Transform transform => (Transform)components[0];
         public bool activeSelf => active;
-        public bool activeInHierarchy => active && !destroyed && (transform.parentTransform == null || transform.parentTransform.gameObject.activeInHierarchy);
+        public bool activeInHierarchy => active && (transform.parentTransform == null || transform.parentTransform.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)
         {
@@ -132,7 +111,7 @@ namespace UnityEngine
 
         public static GameObject Find(string name) => Engine.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 
-        public void SendMessage(string methodName, object value = null)
+        public void SendMessage(string methodName, object value)
         {
             bool received = false;
             foreach (MonoBehaviour mb in components.OfType<MonoBehaviour>().ToArray())
@@ -149,21 +128,6 @@ namespace UnityEngine
             if (!received)
                 throw new MissingMethodException($"SendMessage {methodName} has no receiver on {name}");
         }
-
-        internal void DestroyTree()
-        {
-            foreach (GameObject g in Tree().ToList())
-            {
-                if (g.activeInHierarchy)
-                    foreach (MonoBehaviour mb in g.components.OfType<MonoBehaviour>())
-                        Engine.Deactivate(mb);
-                g.destroyed = true;
-                foreach (Component c in g.components)
-                    c.destroyed = true;
-                Engine.objects.Remove(g);
-            }
-            transform.SetParent(null);
-        }
     }
 
     public class Component : Object
@@ -173,12 +137,9 @@ namespace UnityEngine
         public GameObject gameObject => owner;
         public Transform transform => owner.transform;
         public override string name { get => owner.name; set => owner.name = value; }
-        public string tag { get => owner.tag; set => owner.tag = value; }
 
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
-        public bool CompareTag(string t) => owner.CompareTag(t);
     }
 
     public class Behaviour : Component
@@ -203,7 +164,7 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => enabled && !destroyed && gameObject.activeInHierarchy;
+        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
     public class Coroutine
@@ -303,11 +264,14 @@ namespace UnityEngine
         {
             Vector3 worldPosition = position;
             Quaternion worldRotation = rotation;
+            Vector3 worldScale = lossyScale;
             parentTransform?.children.Remove(this);
             parentTransform = newParent;
             newParent?.children.Add(this);
             position = worldPosition;
             rotation = worldRotation;
+            Vector3 parentScale = newParent == null ? Vector3.one : newParent.lossyScale;
+            localScale = new Vector3(worldScale.x / parentScale.x, worldScale.y / parentScale.y, worldScale.z / parentScale.z);
         }
 
         public void Rotate(Vector3 eulers)
@@ -404,7 +368,7 @@ namespace UnityEngine
 
             foreach (Invocation i in invokes.OrderBy(i => i.due).ToArray())
             {
-                if (i.due > Time.time || !invokes.Contains(i) || i.owner.destroyed)
+                if (i.due > Time.time || !invokes.Contains(i))
                     continue;
                 if (i.repeat < 0f)
                     invokes.Remove(i);
@@ -477,7 +441,7 @@ namespace UnityEngine
                 mb.awoken = true;
                 Call(mb, "Awake");
             }
-            if (mb.enabled && !mb.destroyed)
+            if (mb.enabled)
                 Call(mb, "OnEnable");
         }
 
@@ -537,7 +501,18 @@ namespace UnityEngine
             while (c.stack.Count > 0)
             {
                 IEnumerator top = c.stack.Peek();
-                if (!top.MoveNext())
+                bool more;
+                try
+                {
+                    more = top.MoveNext();
+                }
+                catch (Exception e)
+                {
+                    // Like Unity, a failing coroutine is logged and stops; the frame goes on.
+                    Console.Error.WriteLine($"exception in {c.owner.GetType().Name} coroutine: {e}");
+                    break;
+                }
+                if (!more)
                 {
                     c.stack.Pop();
                     continue;

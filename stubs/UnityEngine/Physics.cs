@@ -19,7 +19,7 @@ namespace UnityEngine
         public float mass = 1f;
         public float drag;
 
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
+        public void AddForce(Vector2 force, ForceMode2D mode)
         {
             velocity += force / mass * (mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime);
         }
@@ -92,7 +92,6 @@ namespace UnityEngine
     public class Collision2D
     {
         public GameObject gameObject;
-        public Collider2D collider;
     }
 
     public static class Physics2D
@@ -194,11 +193,11 @@ namespace UnityEngine
 
                     if (isNew)
                     {
-                        Send(a, "OnCollisionEnter2D", new Collision2D { gameObject = Owner(b), collider = b });
-                        Send(b, "OnCollisionEnter2D", new Collision2D { gameObject = Owner(a), collider = a });
+                        Send(a, "OnCollisionEnter2D", new Collision2D { gameObject = Owner(b) });
+                        Send(b, "OnCollisionEnter2D", new Collision2D { gameObject = Owner(a) });
                     }
-                    Send(a, "OnCollisionStay2D", new Collision2D { gameObject = Owner(b), collider = b });
-                    Send(b, "OnCollisionStay2D", new Collision2D { gameObject = Owner(a), collider = a });
+                    Send(a, "OnCollisionStay2D", new Collision2D { gameObject = Owner(b) });
+                    Send(b, "OnCollisionStay2D", new Collision2D { gameObject = Owner(a) });
 
                     if (rb == null)
                         PushOut(ra, push.Value);

@@ -41,14 +41,13 @@ namespace UnityEngine
             return true;
         }
 
-        public byte[] EncodeToPNG() => png;
+        // A texture that loaded no PNG gives a blank placeholder: a 1 x 1 transparent PNG.
+        public byte[] EncodeToPNG() => png ?? Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR4nGNgAAIAAAUAAXpeqz8AAAAASUVORK5CYII=");
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture;
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => new Sprite { texture = texture };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => new Sprite();
     }
 
     public class Renderer : Component

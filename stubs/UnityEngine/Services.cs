@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's services: PlayerPrefs (written through to a file in
 // persistentDataPath), Application, JsonUtility (System.Text.Json), WWW (a real HTTP GET that honours
-// http_proxy) and Social (keeps each leaderboard's best score in memory).
+// http_proxy) and Social (keeps each leaderboard's best score in a file beside PlayerPrefs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,7 +16,6 @@ namespace UnityEngine
     public enum NetworkReachability
     {
         NotReachable,
-        ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
 
@@ -53,7 +52,6 @@ namespace UnityEngine
         private class Store
         {
             public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
 
@@ -83,17 +81,14 @@ namespace UnityEngine
         private static void Set<T>(Dictionary<string, T> table, string key, T value)
         {
             Data.ints.Remove(key);
-            Data.floats.Remove(key);
             Data.strings.Remove(key);
             table[key] = value;
             File.WriteAllText(loadedFrom, JsonSerializer.Serialize(store));
         }
 
         public static int GetInt(string key, int defaultValue = 0) => Data.ints.TryGetValue(key, out int v) ? v : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Data.floats.TryGetValue(key, out float v) ? v : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Data.strings.TryGetValue(key, out string v) ? v : defaultValue;
         public static void SetInt(string key, int value) => Set(Data.ints, key, value);
-        public static void SetFloat(string key, float value) => Set(Data.floats, key, value);
         public static void SetString(string key, string value) => Set(Data.strings, key, value);
     }
 
@@ -158,25 +153,33 @@ namespace UnityEngine
             }
         }
 
-        private static readonly Dictionary<string, long> best = new Dictionary<string, long>();
+        private static Dictionary<string, long> best;
+
+        private static string FilePath => Path.Combine(Application.persistentDataPath, "Leaderboards.json");
 
         public static ILocalUser localUser { get; } = new LocalUser();
 
         internal static void Reset()
         {
-            best.Clear();
+            best = null;
         }
+
+        private static Dictionary<string, long> Best =>
+                best ??= File.Exists(FilePath) ? JsonSerializer.Deserialize<Dictionary<string, long>>(File.ReadAllText(FilePath)) : new Dictionary<string, long>();
 
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
-            if (!best.TryGetValue(board, out long old) || score > old)
+            if (!Best.TryGetValue(board, out long old) || score > old)
+            {
                 best[board] = score;
+                File.WriteAllText(FilePath, JsonSerializer.Serialize(best));
+            }
             callback(true);
         }
 
         public static void ShowLeaderboardUI()
         {
-            Console.WriteLine(best.Count == 0 ? "leaderboard: no scores" : "leaderboard: " + string.Join(", ", best.Select(b => b.Key + " " + b.Value)));
+            Console.WriteLine(Best.Count == 0 ? "leaderboard: no scores" : "leaderboard: " + string.Join(", ", best.Select(b => b.Key + " " + b.Value)));
         }
     }
 }
@@ -189,10 +192,7 @@ namespace UnityEngine.SocialPlatforms
     }
 }
 
+// AdsManager names this namespace; nothing in it is called.
 namespace UnityEngine.SceneManagement
 {
-    // AdsManager names this namespace; nothing in it is called.
-    internal static class SceneManagementPlaceholder
-    {
-    }
 }

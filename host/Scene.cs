@@ -40,9 +40,7 @@ public static class Scene
         Set(game, "joinSameServerMaxCount", 3);
         game.bombsParent = Child(root.transform, "Bombs").transform;
         game.playerLayerMask = 1 << PlayerLayer;
-        // Tag mode hands out playerCount / tagModeColorCount places per colour, so the count is a
-        // multiple of four.
-        game.playerCount = 12;
+        game.playerCount = 10;
         game.tagModeColorCount = 4;
         game.inGameObjectColors = new[]
         {

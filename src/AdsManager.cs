@@ -107,7 +107,11 @@ public class AdsManager : MonoBehaviour
 
     private void InitAdmobRewardedVideo() {
         // Initialize the Mobile Ads SDK.
+#if UNITY_IOS
+        string appId = admobIOSAppID;
+#else
         string appId = admobAndroidAppID;
+#endif
 
         MobileAds.Initialize(appId);
 
@@ -124,7 +128,11 @@ public class AdsManager : MonoBehaviour
         
         if(isEnabledAds) {
             //Create an interstitial object
+#if UNITY_IOS
+            string adUnitId = admobInterstitialIosAdUnitID;
+#else
             string adUnitId = admobInterstitialAndroidAdUnitID;
+#endif
 
             // The previous interstitial is destroyed before a new one replaces it.
             if(admobInterstitial != null) admobInterstitial.Destroy();
@@ -137,9 +145,13 @@ public class AdsManager : MonoBehaviour
     }
 
     private void RequestAdmobRewardedVideo() {
+#if UNITY_IOS
+        string adUnitId = admobRewardedVideoIosAdUnitID;
+#else
         string adUnitId = admobRewardedVideoAndroidAdUnitID;
+#endif
         AdRequest request = new AdRequest.Builder().Build();
-        admobRewardedVideo.LoadAd(request, adUnitId);
+        RewardBasedVideoAd.Instance.LoadAd(request, adUnitId);
     }
 
     /// <summary>

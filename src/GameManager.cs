@@ -271,7 +271,7 @@ public class GameManager : MonoBehaviour {
                 break;
             }
             case GameMode.Tag: {
-                int mTagCount = Mathf.RoundToInt(playerList.Count / tagModeColorCount);
+                int mTagCount = Mathf.CeilToInt((float) playerList.Count / tagModeColorCount);
                 
                 Dictionary<PlayerController.TagModeColor, int> mTagModeColorTable = new Dictionary<PlayerController.TagModeColor, int>();
                 mTagModeColorTable = Enum.GetValues(typeof(PlayerController.TagModeColor))
@@ -331,10 +331,10 @@ public class GameManager : MonoBehaviour {
 
     private IEnumerator InitFreeCoinPanel() {
         if (MenuUIManager.instance.freeCoinPanelContent.childCount > 0) {
-            Transform[] mOldFreeCoinItems = MenuUIManager.instance.freeCoinPanelContent.GetComponentsInChildren<Transform>();
-            for (int i = 0; i < mOldFreeCoinItems.Length; i++) {
-                Destroy(mOldFreeCoinItems[i]);
+            for (int i = MenuUIManager.instance.freeCoinPanelContent.childCount - 1; i >= 0; i--) {
+                Destroy(MenuUIManager.instance.freeCoinPanelContent.GetChild(i).gameObject);
             }
+            MenuUIManager.instance.spawnedFreeCoinItem.Clear();
         }
 
         List<FreeCoinItem> mFreeCoinItemList = new List<FreeCoinItem>();
@@ -424,13 +424,21 @@ public class GameManager : MonoBehaviour {
             case GameMode.FFA:
                 if (lastScore > PlayerPrefs.GetInt("FFAGameModeHighScore")) {
                     PlayerPrefs.SetInt("FFAGameModeHighScore", lastScore);
+#if UNITY_IOS
+                    Social.ReportScore(lastScore, ffaModeLeaderboardIDiOS, success => { });
+#else
                     Social.ReportScore(lastScore, ffaModeLeaderboardIDAndroid, success => { });
+#endif
                 }
                 break;
             case GameMode.Teams:
                 if (lastScore > PlayerPrefs.GetInt("TeamsGameModeHighScore")) {
                     PlayerPrefs.SetInt("TeamsGameModeHighScore", lastScore);
+#if UNITY_IOS
+                    Social.ReportScore(lastScore, teamModeLeaderboardIDiOS, success => { });
+#else
                     Social.ReportScore(lastScore, teamModeLeaderboardIDAndroid, success => { });
+#endif
                 }
                 break;
         }

@@ -84,6 +84,7 @@ public class MenuUIManager : MonoBehaviour
 
     bool playTutorial;
     bool isFirstInit = true;
+    IEnumerator myGamesJSONRoutine;
     int skinPanelShowingCurrentIndex;
     int fontPanelShowingCurrentIndex;
     int freeCoinPanelShowingCurrentIndex;
@@ -617,7 +618,7 @@ public class MenuUIManager : MonoBehaviour
             InitDailyBonusPanel();
             if (GameManager.instance.internetConnection)
             {
-                StartCoroutine(GameManager.instance.GetMyGamesJSON());
+                StartCoroutine(myGamesJSONRoutine = GameManager.instance.GetMyGamesJSON());
             }
             // Enum.Parse throws if the current Lean language name is not a member of Languages, so
             // the language names must match the enum names exactly.
@@ -683,7 +684,7 @@ public class MenuUIManager : MonoBehaviour
 
     /// <summary>
     /// The 2x2 size is only a placeholder, because LoadImage resizes the texture to the image data.
-    /// The sprite pivot is the bottom-left corner.
+    /// The sprite pivot is the bottom-left corner. Bytes that are not an image give null.
     /// </summary>
     public Sprite LoadNewSprite(byte[] fileData, float PixelsPerUnit = 100.0f)
     {
@@ -698,7 +699,7 @@ public class MenuUIManager : MonoBehaviour
         }
         else
         {
-            SpriteTexture = null;
+            return null;
         }
 
         NewSprite = Sprite.Create(SpriteTexture, new Rect(0, 0, SpriteTexture.width, SpriteTexture.height), new Vector2(0, 0), PixelsPerUnit);
@@ -864,8 +865,11 @@ public class MenuUIManager : MonoBehaviour
         }
         else if (!isFreeCoinPanelInit && GameManager.instance.internetConnection)
         {
-            StopCoroutine(GameManager.instance.GetMyGamesJSON());
-            StartCoroutine(GameManager.instance.GetMyGamesJSON());
+            if (myGamesJSONRoutine != null)
+            {
+                StopCoroutine(myGamesJSONRoutine);
+            }
+            StartCoroutine(myGamesJSONRoutine = GameManager.instance.GetMyGamesJSON());
             internetConnectionNotification.SetActive(true);
             StartCoroutine(PanelAnimationIn(internetConnectionNotification.transform));
 

@@ -234,7 +234,7 @@ public class PlayerController : MonoBehaviour
 
     /// <summary>
     /// After 0.2 seconds the blob is pushed out at twice the boost force, along the joystick
-    /// direction or, with no joystick input, in a random direction.
+    /// direction or, for an AI or with no joystick input, in a random direction.
     /// </summary>
     IEnumerator EnterPortal()
     {
@@ -244,7 +244,7 @@ public class PlayerController : MonoBehaviour
         yield return new WaitForSeconds(0.2f);
 
         var mInputVector = InGameUIManager.instance.moveJoystick.InputDirection;
-        if (mInputVector == Vector3.zero || !InGameUIManager.instance.moveJoystick.isClicked)
+        if (playerType == PlayerType.AI || mInputVector == Vector3.zero || !InGameUIManager.instance.moveJoystick.isClicked)
         {
             mInputVector = new Vector3(Random.Range(-1f, 1f), 0f, Random.Range(-1f, 1f));
             Vector2 wallJumpVector = Quaternion.AngleAxis(GetAngle2DFloat(mInputVector), Vector3.forward) * Vector3.right;

@@ -89,8 +89,11 @@ public class VirtualJoystick : MonoBehaviour, IDragHandler, IEndDragHandler, IPo
         InGameUIManager.instance.moveJoystickLastPos = null;
         
 
-        // Assumes FixedUpdate has already found the player; before that playerScript is null.
-        playerScript.Move(Vector2.zero);
+        // Before FixedUpdate has found the player there is nothing to stop.
+        if (playerScript != null)
+        {
+            playerScript.Move(Vector2.zero);
+        }
                 
         bgImg.color = invisible;
         jsImg.color = invisible;

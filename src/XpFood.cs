@@ -10,6 +10,7 @@ public class XpFood : MonoBehaviour
     private void OnEnable()
     {
         // Pellets can't be picked up for 0.9 seconds after being switched on.
+        thisCollider.enabled = false;
         Invoke("EnableCollider", 0.9f);
     }
 

@@ -22,7 +22,7 @@ public class MenuTests
         string folder = Application.persistentDataPath;
         Assert.Equal(new[] { 1, 1, 1 }, new[] { "Skin0", "Font0", "ButtonPositions" }.Select(k => PlayerPrefs.GetInt(k)));
         Assert.Equal("Skin0 Font0", PlayerPrefs.GetString("UsedSkin") + " " + PlayerPrefs.GetString("UsedFont"));
-        Assert.Equal(12, GameManager.instance.playerList.Count(p => !p.gameObject.activeSelf));
+        Assert.Equal(10, GameManager.instance.playerList.Count(p => !p.gameObject.activeSelf));
         Assert.Equal(new[] { 6, 2 }, MenuUIManager.instance.spawnedSkinItems.Select(p => p.skinItems.Length));
         Assert.Equal(new[] { 6, 2 }, MenuUIManager.instance.spawnedFontItems.Select(p => p.fontItems.Length));
         Harness.Run("click Day1", "wait 0.9");
@@ -180,6 +180,17 @@ public class MenuTests
         Assert.Equal("GameB GameA", string.Join(" ", MenuUIManager.instance.spawnedFreeCoinItem.SelectMany(p => p.freeCoinItem).Where(i => i.gameObject.activeSelf).Select(i => i.name)));
         Harness.Run("click freeCoinLeftButton", "click freeCoinLeftButton");
         Assert.NotNull(Harness.Find("VideoAds"));
+
+        // Built a second time, the panel replaces its items.
+        MenuUIManager.instance.isFreeCoinPanelInit = false;
+        Harness.Run("click freeCoinPanelExit", "wait 1.2", "click freeCoinButton", "wait 1.2");
+        Assert.Equal("VideoAds GameE GameD GameC GameB GameA", string.Join(" ", MenuUIManager.instance.spawnedFreeCoinItem.SelectMany(p => p.freeCoinItem).Select(i => i.name)));
+        Assert.Equal(8, MenuUIManager.instance.freeCoinPanelContent.childCount);
+
+        // Started offline, the video item asks for a video before the ad settings are fetched.
+        Scene.Load();
+        Harness.Run("net off", "wait 3.2", "net on", "click freeCoinButton", "wait 0.6", "click internetConnectionNotificationPanelExit", "wait 1.2", "click freeCoinButton", "wait 0.6");
+        Assert.True(Harness.Find("VideoAds").GetComponent<FreeCoinItem>().priceButton.interactable);
     }
 
     [Fact]

@@ -36,9 +36,20 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
                 Cloner.Clone(original, parent, position, rotation);
 
-        // The game only ever hands it Transforms, which the engine does not destroy.
+        // A GameObject leaves the scene with its subtree at once (Unity waits for the frame's end);
+        // the game destroys nothing else.
         public static void Destroy(Object obj)
         {
+            if (!(obj is GameObject go))
+                return;
+            go.SetActive(false);
+            foreach (GameObject g in go.Tree().ToList())
+            {
+                Engine.objects.Remove(g);
+                Engine.behaviours.RemoveAll(mb => mb.gameObject == g);
+                Engine.invokes.RemoveAll(i => i.owner.gameObject == g);
+            }
+            go.transform.parentTransform?.children.Remove(go.transform);
         }
     }
 

@@ -297,6 +297,7 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static int RoundToInt(float f) => (int)Math.Round(f);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
+        public static int CeilToInt(float f) => (int)Math.Ceiling(f);
         public static int Min(int a, int b) => Math.Min(a, b);
 
         public static float MoveTowards(float current, float target, float maxDelta)

@@ -49,7 +49,7 @@ namespace UnityEngine
                 Engine.behaviours.RemoveAll(mb => mb.gameObject == g);
                 Engine.invokes.RemoveAll(i => i.owner.gameObject == g);
             }
-            go.transform.parentTransform?.children.Remove(go.transform);
+            go.transform.SetParent(null);
         }
     }
 
